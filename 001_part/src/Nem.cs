@@ -473,5 +473,6 @@ public class Nem : PlayerBase {
             mCollisionPoint.MoveHorizon *= 0.5f;
             break;
         }
+        mPreMotion = getMotion();
     }
 }

@@ -1,7 +1,7 @@
 using MelbeFen;
 using MelbeFen.Collision;
 using MelbeFen.Graphic;
-using MelbeFen.Math;
+using static MelbeFen.Math;
 using MelbeFen.Object;
 using MelbeFen.Particle;
 using UnityEngine;
@@ -94,7 +94,7 @@ public class NemBeam : PlayObject {
 
 		{
 			var wind = new MelbeFen.Map.WindMgr.WindInfo();
-			wind.Type = MelbeFen.Map.WindMgr.WindInfo.TypeId.Screw;
+			wind.Type = MelbeFen.Map.WindMgr.WindInfo.TypeId.cDirectionalCircle;
 			wind.Pos = this.gameObject.transform.position;
 			wind.Size = Vector2.one * 256;
 			wind.Power = 1;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
-using MelbeFen.Math;
+using MelbeFen.Graphic;
+using static MelbeFen.Math;
 using MelbeFen.Object;
 using MelbeFen.Particle;
 using UnityEngine;

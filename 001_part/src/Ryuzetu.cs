@@ -1,8 +1,8 @@
 using MelbeFen;
 using MelbeFen.Collision;
-using MelbeFen.Device.Keyboard;
+using static MelbeFen.Device.Keyboard;
 using MelbeFen.Graphic;
-using MelbeFen.Math;
+using static MelbeFen.Math;
 using MelbeFen.Object;
 using MelbeFen.Particle;
 using MelbeFen.Util;
@@ -33,7 +33,6 @@ public class Ryuzetu : PlayerBase {
 
 	public override void Update() {
 		base.Update();
-		mInput.update();
 
 		if( mPreMotion != getMotion() ) {
 			mIsReserveNextAttack = false;
@@ -176,5 +175,6 @@ public class Ryuzetu : PlayerBase {
 			}
 			break;
 		}
+		mPreMotion = getMotion();
 	}
 }

@@ -1,7 +1,7 @@
 using MelbeFen;
 using MelbeFen.Collision;
 using MelbeFen.Graphic;
-using MelbeFen.Math;
+using static MelbeFen.Math;
 using MelbeFen.Particle;
 using MelbeFen.Util;
 using UnityEngine;
@@ -53,9 +53,9 @@ public class TestEnemy : EnemyBase {
 		//AIとかもろもろ入れる場所.
 		var lPlayer = RootSystem.getPlayerObject() as PlayerBase;
 		var lVeclToPlayer = getVectorToPlayer();
-		// Frip is -1 or 1; the enemy needs to turn when its facing sign is the opposite of the
-		// player's side, e.g. player to the right (x > 0) while Frip is -1.
-		var isTurnToPlayer = (Frip == ((lVeclToPlayer.x > 0f) ? -1 : 1));
+		// Frip is -1 or 1 and Frip 1 faces -x; the enemy needs to turn when it faces away from the
+		// player, e.g. player to the right (x > 0) while Frip is 1, facing -x.
+		var isTurnToPlayer = (Frip == ((lVeclToPlayer.x > 0f) ? 1 : -1));
 		var lDistance = Mathf.Abs(lVeclToPlayer.x);
 		//今のモーションごとの処理.
 		if (!isChangingMotion()) {
@@ -112,7 +112,7 @@ public class TestEnemy : EnemyBase {
 												// flinches otherwise; the Back motions are used when
 												// both face the same way, meaning the hit came from
 												// behind.
-												lPlayer.changeMotion(lPlayer.IsDead ? ((lPlayer.Frip == Frip) ? "DownBack" : "DownFront") : ((lPlayer.Frip == Frip) ? "DamageSmallBack" : "DamageSmallFront"), 0, isForce: true);
+												lPlayer.changeMotion(lPlayer.IsDead ? ((lPlayer.Frip == Frip) ? "DownBack" : "DownFront") : ((lPlayer.Frip == Frip) ? "DamageSmallBack" : "DamageSmallFront"), 0, is_force: true);
 												break;
 											case 1:
 												var lArgs = new BindArgs();

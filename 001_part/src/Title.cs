@@ -4,7 +4,6 @@ using MelbeFen.Object;
 using MelbeFen.Sound;
 using MelbeFen.Graphic;
 using MelbeFen.Device;
-using MelbeFen.Scene;
 using MelbeFen.Map;
 
 public class Title : MonoBehaviour {

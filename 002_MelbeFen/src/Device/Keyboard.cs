@@ -36,6 +36,8 @@ namespace MelbeFen.Device
 			/// indexing them.
 			/// </summary>
 			InputKeyNum,
+			// Names the game uses for the keys above; they come after InputKeyNum so the count stays 7.
+			Jump = Z, Attack = X, Dash = C, A = Z, B = X, UP = Up, DOWN = Down, LEFT = Left, RIGHT = Right,
 		};
 
 		private List< KeyState > mKeyState = new List< KeyState >( (int)Key.InputKeyNum );

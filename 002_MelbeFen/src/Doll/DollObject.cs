@@ -438,13 +438,13 @@ namespace MelbeFen.Doll
 		}
 
 		//! モーション切り替え
-		public void changeMotion( string mot_name, int key, float step, bool is_force=false ) {
+		public void changeMotion( string mot_name, int key=0, float step=0, bool is_force=false ) {
 			int mot = -1;
 			if( mMotionDictionary.TryGetValue( mot_name, out mot ) ) changeMotion( mot, key, step, is_force );
 			else Debug.Log( "モーション[" + mot_name + "]が見つかりません" );
 		}
 		//! モーション切り替え
-		public void changeMotion( int mot, int key, float step, bool is_force=false ) {
+		public void changeMotion( int mot, int key=0, float step=0, bool is_force=false ) {
 			if( mIsReserveChangeMotion == false || is_force ) {
 				mIsReserveChangeMotion = true;
 				mReserveMotionIdx = mot;
@@ -454,12 +454,12 @@ namespace MelbeFen.Doll
 		}
 
 		//! 異なる場合のみモーション変更
-		public void changeOtherMotion( int mot, int key, float step, bool is_force=false ) {
+		public void changeOtherMotion( int mot, int key=0, float step=0, bool is_force=false ) {
 			// Requests are ignored while a blend is still running.
 			if( ( getMotion() != mot ) && (isChangingMotion() == false) ) changeMotion( mot, key, step, is_force );
 		}
 		//! 異なる場合のみモーション変更
-		public void changeOtherMotion( string mot_name, int key, float step, bool is_force=false ) {
+		public void changeOtherMotion( string mot_name, int key=0, float step=0, bool is_force=false ) {
 			if( ( getMotionName() != mot_name ) && (isChangingMotion() == false) ) changeMotion( mot_name, key, step, is_force );
 		}
 		

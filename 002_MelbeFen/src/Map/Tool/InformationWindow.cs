@@ -118,7 +118,7 @@ namespace MelbeFen.Map.Tool
 				}
 				else if( floor_list.Count > 0 && floor_list.Count == 1)
 				{	// 入力されていない場合
-					if( Device.Mouse.IsDrag( MouseButton.cLeft, 1.0f) == false)	// ドラッグ中は、プロパティから変えない
+					if( Device.Mouse.IsDrag( Device.Mouse.Left, 1.0f) == false)	// ドラッグ中は、プロパティから変えない
 					{
 						Floor floor = floor_list[0];
 						mFloorRootPosition.setValue( floor.transform.position);
@@ -151,7 +151,7 @@ namespace MelbeFen.Map.Tool
 				}
 				else if( floor_list.Count > 0 && floor_list.Count == 1)
 				{	// 入力されていない場合
-					if( Device.Mouse.IsDrag( MouseButton.cLeft, 1.0f) == false)	// ドラッグ中は、プロパティから変えない
+					if( Device.Mouse.IsDrag( Device.Mouse.Left, 1.0f) == false)	// ドラッグ中は、プロパティから変えない
 					{
 						Floor floor = floor_list[0];
 						mFloorTipPosition.setValue( floor.getPosition() + floor.getScaledVector());

@@ -8,6 +8,7 @@ using UnityEngine;
 /// </summary>
 public abstract class EnemyBase : CharaBase {
 	private BindArgs mBindArgs = null;     // 拘束中の設定 (拘束中でなければ null)
+	private PlayerBase mBindPlayer = null; // 拘束したプレイヤー (シーンが作り直されても新しいプレイヤーには触れない)
 	private int mBindCount = 0;            // 抜け出すまでに残る攻撃ボタンの回数
 	private bool mIsDeleted = false;
 
@@ -52,7 +53,7 @@ public abstract class EnemyBase : CharaBase {
 
 		//拘束中
 		if (IsBind) {
-			var lPlayer = getPlayer_();
+			var lPlayer = mBindPlayer;
 			if (lPlayer == null || lPlayer.IsDead) {
 				endBind_();
 			} else if (lPlayer.mInput.isTrig(Keyboard.Key.Attack) && --mBindCount <= 0) {
@@ -79,6 +80,7 @@ public abstract class EnemyBase : CharaBase {
 		var lPlayer = getPlayer_();
 		if (lPlayer == null) { return; }
 		mBindArgs = args;
+		mBindPlayer = lPlayer;
 		mBindCount = args.BindCount;
 		lPlayer.IsBinded = true;
 		changeBindMotion_(args.BindMotion);
@@ -122,7 +124,7 @@ public abstract class EnemyBase : CharaBase {
 	private void endBind_() {
 		if (!IsBind) { return; }
 		mBindArgs = null;
-		var lPlayer = getPlayer_();
+		var lPlayer = mBindPlayer;
 		if (lPlayer == null) { return; }
 		lPlayer.IsBinded = false;
 		lPlayer.changeMotion(lPlayer.IsDead ? "DownFront" : "Stand0", is_force: true);

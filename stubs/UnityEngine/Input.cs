@@ -32,7 +32,8 @@ namespace UnityEngine
 		static string sTyped = "";
 
 		// host side
-		public static void SetKey(KeyCode key, bool held) { if (held) sHeld.Add(key); else sHeld.Remove(key); }
+		// Mouse0..Mouse2 hold the mouse buttons (so the host's `hold Mouse1` can drag)
+		public static void SetKey(KeyCode key, bool held) { if (mouse_(key) >= 0) SetMouseButton(mouse_(key), held); else if (held) sHeld.Add(key); else sHeld.Remove(key); }
 		public static void SetMouseButton(int button, bool held) { if (button >= 0 && button < 3) sMouseHeld[button] = held; }
 		public static void TypeText(string text) { sTyped += text; }
 		public static Vector3 mousePosition { get; set; }

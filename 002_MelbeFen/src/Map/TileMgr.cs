@@ -288,10 +288,10 @@ namespace MelbeFen.Map
 						string img_path = info.getPath();
 						img_path = img_path.Replace( "\\", "/");
 						{	// 共通経路以下を相対経路にする
-							// Paths under the list file's folder are saved relative to it, with
-							// forward slashes.
-							string room_path = System.IO.Path.GetDirectoryName( path).Replace( "\\", "/") + "/";
-							img_path = img_path.Replace( room_path, "");
+							// Paths are saved relative to the list file's folder (with "../" when
+							// outside it), with forward slashes, as loadSpriteList joins them.
+							string room_path = System.IO.Path.GetFullPath( System.IO.Path.GetDirectoryName( path)).Replace( "\\", "/") + "/";
+							img_path = System.Uri.UnescapeDataString( new System.Uri( room_path).MakeRelativeUri( new System.Uri( System.IO.Path.GetFullPath( img_path))).ToString());
 							img_path = img_path.Replace( "//", "/");	// Windowsなら「/」で終わっている筈だけど、
 																		// 重複しないように消しておく
 						}

@@ -54,9 +54,19 @@ namespace MelbeFen.ToolBase
 			mWindowRect.height = mGUIMax.y + cMargin;
 		}
 
+		/// <summary>
+		/// カーソルがウィンドウの上にあるか
+		/// </summary>
+		public bool isMouseOver()
+		{
+			return mWindowRect.Contains( Device.Mouse.getMousePosScreen() );
+		}
+
 		void OnGUI()
 		{
-			mWindowRect = GUI.Window( mWindowId, mWindowRect, windowFunc_, getName() );
+			// GUI.Window gives back the rect passed in (moved by a drag), so only its position is
+			// taken and the size set by applyGUIRect_ is kept.
+			mWindowRect.position = GUI.Window( mWindowId, mWindowRect, windowFunc_, getName() ).position;
 		}
 
 		private void windowFunc_( int id )

@@ -49,6 +49,8 @@ namespace MelbeFen.Map.Tool
 		private List<Tile> mSelectedTile = new List<Tile>();
 		private List<FloorInfo> mSelectedFloor = new List<FloorInfo>();
 		private bool mPreIsDraw;
+		private InformationWindow mWindow;
+		private bool mIsWindowPress;	// 左ボタンをウィンドウの上で押した
 
 		// 設置するタイル
 		private string mCurrentPath = null;
@@ -103,7 +105,7 @@ namespace MelbeFen.Map.Tool
 			instance = this;
 
 			// The window sits on the same object, so it goes away together with the editor.
-			gameObject.AddComponent<InformationWindow>();
+			mWindow = gameObject.AddComponent<InformationWindow>();
 
 			// 選択範囲の表示のためデバッグ描画を有効にする
 			mPreIsDraw = DebugDraw.IsDraw;
@@ -148,12 +150,13 @@ namespace MelbeFen.Map.Tool
 			if( Input.GetKeyDown( KeyCode.F2) || ( ctrl && Input.GetKeyDown( KeyCode.S))){ saveMap_();}
 			if( Input.GetKeyDown( KeyCode.F3) || ( ctrl && Input.GetKeyDown( KeyCode.L))){ loadMap_();}
 
-			// 左ボタン：選択と移動
+			// 左ボタン：選択と移動（ウィンドウの上で押した時はウィンドウの操作）
 			if( Mouse.IsPushMouse( Mouse.Left))
 			{
-				select_();
+				mIsWindowPress = mWindow.isMouseOver();
+				if( mIsWindowPress == false){ select_();}
 			}
-			else if( Mouse.IsPressMouse( Mouse.Left) && Mouse.IsDrag( Mouse.Left))
+			else if( mIsWindowPress == false && Mouse.IsPressMouse( Mouse.Left) && Mouse.IsDrag( Mouse.Left))
 			{
 				moveSelected_( Mouse.GetMove());
 			}

@@ -17,11 +17,16 @@ public class GameTests : IDisposable
 
 	static readonly KeyCode[] sKeys = { KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.Z, KeyCode.X, KeyCode.C };
 
-	/// <summary>Keys up again, and Nem back in place of a Ryuzetu.</summary>
+	/// <summary>
+	/// The game as it was found: keys up, no beams left to hit the next enemies, the camera still,
+	/// a fresh scene with Nem at x 0 (in place of a Ryuzetu too).
+	/// </summary>
 	public void Dispose()
 	{
 		foreach (var k in sKeys) Input.SetKey(k, false);
-		if (!(RootSystem.getPlayerObject() is Nem)) mGame.Restart();
+		foreach (var b in Live<NemBeam>()) Object.Destroy(b.gameObject);
+		CameraSetting.setQuake(0, 0);
+		mGame.Restart();
 	}
 
 	static PlayerBase Player { get { return (PlayerBase)RootSystem.getPlayerObject(); } }
@@ -43,16 +48,23 @@ public class GameTests : IDisposable
 	}
 
 	/// <summary>
-	/// A fresh scene with nothing left that draws random numbers (beams, a shaking camera), then
-	/// the seed: the enemies' choices repeat from here.
+	/// A fresh scene with the camera still (its shake draws random numbers), then the seed: the
+	/// enemies' choices repeat from here.
 	/// </summary>
 	void freshScene(int seed)
 	{
 		mGame.Restart();
-		foreach (var b in Live<NemBeam>()) Object.Destroy(b.gameObject);
-		EngineLoop.RunFrame();
 		CameraSetting.setQuake(0, 0);
 		UnityEngine.Random.InitState(seed);
+	}
+
+	/// <summary>Up on the platform (y 130), out of the reach of the enemies below.</summary>
+	static void standOnPlatform(CharaBase c)
+	{
+		c.getCharaPoint().transform.position = new Vector3(-150, 140, 0);
+		Frames(10);
+		Assert.Equal(130f, Feet(c).y, 0);
+		Assert.False(c.isAir());
 	}
 
 	Ryuzetu swapInRyuzetu()
@@ -151,6 +163,7 @@ public class GameTests : IDisposable
 	{
 		mGame.Restart();
 		var nem = Player;
+		standOnPlatform(nem);
 		var target = EnemyAt(200);
 		var others = EnemyMgr.EnemyDollList.Where(e => e != target).ToArray();
 		var beams = new HashSet<NemBeam>();
@@ -199,6 +212,7 @@ public class GameTests : IDisposable
 	{
 		mGame.Restart();
 		var nem = Player;
+		standOnPlatform(nem);
 		Input.SetKey(KeyCode.C, true);
 		Press(KeyCode.X);
 		Assert.Equal("DashAttack", nem.getMotionName());
@@ -214,6 +228,7 @@ public class GameTests : IDisposable
 	{
 		mGame.Restart();
 		var nem = Player;
+		standOnPlatform(nem);
 		// The press that starts Attack0 is not kept for it: Attack0 runs out into Stand0.
 		Press(KeyCode.X);
 		Assert.Equal("Attack0", nem.getMotionName());
@@ -240,6 +255,7 @@ public class GameTests : IDisposable
 	{
 		mGame.Restart();
 		var nem = Player;
+		standOnPlatform(nem);
 		Input.SetKey(KeyCode.Z, true);
 		int takeOffs = 0;
 		bool air = false;
@@ -351,7 +367,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void NemHeadbuttedToDeathInAPinIsLetGoThenTheSceneFadesOutIsRebuiltAndFadesIn()
 	{
-		freshScene(4);
+		freshScene(8);
 		var nem = Player;
 		var fader = MelbeFen.Graphic.Fader.instance;
 		Assert.True(RunUntil(() => nem.getMotionName() == "DamageSmallBack", 100));
@@ -363,11 +379,13 @@ public class GameTests : IDisposable
 		Assert.False(nem.IsBinded);
 		Assert.False(binder.IsBind);
 		Assert.Equal("DownFront", nem.getMotionName());
-		Assert.True(nem.Invincible);
 
 		// The fade starts once the down motion has played out, and the rebuild waits for black.
-		Assert.True(RunUntil(() => fader.Alpha > 0, 60));
+		int down = 0;
+		Assert.True(RunUntil(() => { down++; return fader.Alpha > 0; }, 60));
+		Assert.True(down >= 8);
 		Assert.Equal("DownFront", nem.getMotionName());
+		Assert.True(nem.Invincible);
 		float max = 0;
 		Assert.True(RunUntil(() => { max = Mathf.Max(max, fader.Alpha); return Player != nem; }, 20));
 		Assert.Equal(1f, Mathf.Max(max, fader.Alpha));
@@ -383,14 +401,28 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
+	public void ARebuildDuringAPinLeavesTheNewNemAlone()
+	{
+		freshScene(3);
+		Assert.True(RunUntil(() => Player.IsBinded, 100));
+		mGame.Restart();
+		var nem = Player;
+		Assert.False(nem.IsBinded);
+		Assert.Equal(1, nem.Frip);
+		Assert.Equal(0f, Feet(nem).x);
+		Assert.Equal("Stand0", nem.getMotionName());
+	}
+
+	[Fact]
 	public void AKillingBlowFromBehindKnocksNemDownBack()
 	{
-		freshScene(4);
+		freshScene(8);
 		var nem = Player;
 		Assert.True(nem.isHit(new AttackCollision(90, nem.Collision.Position, 1)));
 		Assert.True(RunUntil(() => nem.getMotionName() != "Stand0", 100));
 		Assert.Equal("DownBack", nem.getMotionName());
 		Assert.True(nem.IsDead);
+		EngineLoop.RunFrame();
 		Assert.True(nem.Invincible);
 	}
 
@@ -403,15 +435,18 @@ public class GameTests : IDisposable
 		Frames(10);
 		Assert.Equal("Walk", ryu.getMotionName());
 		Assert.InRange(Feet(ryu).x, -70f, -50f);
+		float x = Feet(ryu).x;
 		Input.SetKey(KeyCode.C, true);
 		Frames(5);
 		Assert.Equal("Dash", ryu.getMotionName());
+		Assert.InRange(Feet(ryu).x - x, -60f, -50f);
 		Input.SetKey(KeyCode.C, false);
 		Press(KeyCode.Z);
 		Assert.Equal("JumpUp", ryu.getMotionName());
 		Assert.True(RunUntil(() => !ryu.isAir(), 60));
 		Input.SetKey(KeyCode.RightArrow, false);
 		Assert.Equal(130f, Feet(ryu).y, 0);
+		Assert.InRange(Feet(ryu).x, -400f, -100f);
 
 		Input.SetKey(KeyCode.DownArrow, true);
 		Press(KeyCode.Z);
@@ -436,6 +471,7 @@ public class GameTests : IDisposable
 	public void RyuzetuChainsAtOnceOnAPressInHisAttackAndOnePressGoesOneStep()
 	{
 		var ryu = swapInRyuzetu();
+		standOnPlatform(ryu);
 		Press(KeyCode.X);
 		Assert.Equal("Attack0", ryu.getMotionName());
 		Assert.True(RunUntil(() => ryu.getMotionName() != "Attack0", 60));

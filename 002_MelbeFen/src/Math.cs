@@ -148,11 +148,6 @@ namespace MelbeFen
 				mMax = max;
 			}
 
-			public Color getValue()
-			{
-				return getValue( Random.Range( 0.0f, 1.0f ) );
-			}
-
 			public Color getValue( float t )
 			{
 				return Color.Lerp( mMin, mMax, t );

@@ -72,7 +72,6 @@ namespace MelbeFen.Basis
 		public void writeUnSigned1byte( int value ){ write_( (uint)value, 1 ); }
 		public void writeUnSigned2byte( int value ){ write_( (uint)value, 2 ); }
 		public void writeUnSigned4byte( uint value ){ write_( value, 4 ); }
-		public void writeSigned1byte( int value ){ write_( (uint)value, 1 ); }
 		public void writeSigned2byte( int value ){ write_( (uint)value, 2 ); }
 		public void writeSigned4byte( int value ){ write_( (uint)value, 4 ); }
 	}

@@ -32,8 +32,7 @@ namespace MelbeFen
                 mIsMouseInitialized = true;
                 Device.Mouse.Initialize();
             }
-            // The live camera marks that the kept objects exist (a destroyed one compares equal to
-            // null, e.g. after the stand-in's EngineLoop.Reset, and all are made again).
+            // The live camera marks that the kept objects exist, so they are made once for the run.
             if (mCamera != null) {
                 return;
             }

@@ -28,8 +28,6 @@ namespace MelbeFen.Primitive
 		public void update()
 		{
 			int num = mVertex.Count / getVertexNum_();
-			// Objects destroyed from outside (everything torn down at once) are made again.
-			mPrimitive.RemoveAll( obj => obj == null );
 			while( mPrimitive.Count < num )
 			{
 				createPrimitive_();

@@ -135,6 +135,9 @@ public class FrameworkTests
 			var floors = map.FloorMgr.getFloorList().ToList();
 			var tiles = map.TileMgr.getTileList().ToList();
 			Assert.Contains(floors, f => f.isThrough());
+			// A corner that only turns keeps its rotate tuning.
+			tiles[0].WindInfo[0].RotateRate = 0.5f;
+			tiles[0].WindInfo[0].RotateRestore = 0.2f;
 			var fdata = new BinaryData();
 			map.FloorMgr.saveData(ref fdata);
 			var tdata = new BinaryData();
@@ -269,6 +272,18 @@ public class FrameworkTests
 		Assert.All(emitted, p => Assert.True(p.gameObject.activeSelf));
 		GameFixture.Frames(2);
 		Assert.All(emitted, p => Assert.False(p.gameObject.activeSelf));
+
+		// One that hits the ground is drawn where its point body falls and lands.
+		before = active();
+		args.HitGround = true;
+		args.Position = new MelbeFen.Math.MinMaxVector3(new Vector3(100, 80, 0));
+		args.Life = new MelbeFen.Math.MinMaxFloat(60);
+		ParticleMgr.Emit(args, 1);
+		var faller = active().Except(before).Single();
+		GameFixture.Frames(40);
+		Assert.Equal(100f, faller.Position.x, 0);
+		Assert.InRange(faller.Position.y, -20f, -19f);
+		GameFixture.Frames(30);
 	}
 
 	[Fact]
@@ -322,6 +337,14 @@ public class FrameworkTests
 		// Winds last one update: the next frame is calm there.
 		GameFixture.Frames(1);
 		Assert.InRange(wind.getWindVector(at).magnitude, 0.0f, 0.01f);
+
+		// A circle wind blows away from its centre, as strong on a diagonal as on an axis.
+		wind.addWind(new WindMgr.WindInfo { Type = WindMgr.WindInfo.TypeId.cCircle, Pos = at, Size = Vector2.one * 256 });
+		GameFixture.Frames(1);
+		Vector2 axis = wind.getWindVector(at + new Vector3(64, 0)), diagonal = wind.getWindVector(at + new Vector3(45, 45));
+		Assert.Equal(45f, MelbeFen.Math.point_direction(Vector2.zero, diagonal), 1);
+		Assert.InRange(axis.magnitude, 0.3f, 0.5f);
+		Assert.Equal(axis.magnitude, diagonal.magnitude, 1);
 	}
 
 	[Fact]
@@ -340,6 +363,34 @@ public class FrameworkTests
 		var moved = new[] { after.x - before.x, after.y - before.y, after.z - before.z, after.w - before.w };
 		Assert.All(moved, d => Assert.True(d > 0.01f, "corner moved by " + d));
 		GameFixture.Frames(120);
+	}
+
+	[Fact]
+	public void AChildTileTurnsWithItsParentAndByItsOwnWindOnceAndAParentLoopIsRefused()
+	{
+		var tiles = MapMgr.instance.TileMgr.getTileList();
+		var leaf = tiles.Single(t => t.IsApplyLocalWind);
+		var rock = tiles.Single(t => t.Position.x == 900);
+		try {
+			float rel = leaf.DrawAngle - rock.DrawAngle;
+			leaf.Parent = rock;
+			rock.Parent = leaf;
+			Assert.Null(rock.Parent);
+			rock.DrawAngle = 10;
+			// One corner that does not turn leaves the others' turns uncancelled.
+			leaf.WindInfo[0].RotateRate = 0;
+			for (int i = 0; i < 10; i++) {
+				MapMgr.instance.WindMgr.addWind(rightWind_(new Vector2(300, 60)));
+				GameFixture.Frames(1);
+			}
+			float turn = leaf.WindInfo.Max(w => Mathf.Max(0, w.Rotate)) + leaf.WindInfo.Min(w => Mathf.Min(0, w.Rotate));
+			Assert.True(Mathf.Abs(turn) > 1f, "wind turn " + turn);
+			Assert.Equal(10 + rel, leaf.DrawAngle, 3);
+			Assert.True(Quaternion.AngleAxis(leaf.DrawAngle + turn, Vector3.forward) == leaf.transform.rotation);
+		} finally {
+			MapMgr.instance.loadData(cMap);
+			GameFixture.Frames(2);
+		}
 	}
 
 	[Fact]

@@ -86,6 +86,7 @@ public class GameTests : IDisposable
 		// The frame that built the scene: everyone stands where StartScene put them.
 		Assert.Equal(0f, Player.transform.position.x);
 		Assert.Equal(new[] { 200f, 400f, 900f }, Live<TestEnemy>().Select(e => e.transform.position.x).OrderBy(x => x));
+		Assert.Equal(-1, Player.getMotion("NoSuchMotion"));
 
 		var map = MelbeFen.Map.MapMgr.instance;
 		var floors = map.FloorMgr.getFloorList();
@@ -354,6 +355,11 @@ public class GameTests : IDisposable
 		Assert.Equal("Press", binder.getMotionName());
 		Assert.True(play(() => nem.getMotionName() == "TestEnemyZutuki", 40));
 		Assert.Equal("Zutuki", binder.getMotionName());
+		// The headbutt hits on keyframes 4, 12 and 21, once each however long the key lasts.
+		float hp = nem.HP;
+		Assert.True(play(() => binder.getKeyframe() == 21, 100));
+		Frames(2);
+		Assert.Equal(hp - 15, nem.HP);
 		for (int i = 0; i < 9; i++) Tap(KeyCode.X);
 		Assert.True(nem.IsBinded);
 		Assert.Equal("TestEnemyZutuki", nem.getMotionName());
@@ -374,7 +380,7 @@ public class GameTests : IDisposable
 		Assert.True(RunUntil(() => nem.getMotionName() == "TestEnemyZutuki", 200));
 		var binder = EnemyMgr.EnemyDollList.Single(e => e.IsBind);
 		var oldEnemies = EnemyMgr.EnemyDollList.ToArray();
-		Assert.True(RunUntil(() => nem.IsDead, 400));
+		Assert.True(RunUntil(() => nem.IsDead, 1000));
 		EngineLoop.RunFrame();
 		Assert.False(nem.IsBinded);
 		Assert.False(binder.IsBind);

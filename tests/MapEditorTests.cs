@@ -2,6 +2,7 @@
 // and places, keys delete, switch mode, save and load, and InformationWindow's fields take typing.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using MelbeFen;
@@ -281,6 +282,8 @@ public class MapEditorTests : IDisposable
 		lines = lines.Concat(Tiles.Select(t => string.Format("tile {0} {1}x{2} {3:F0},{4:F0} {5}",
 			Path.GetFileName(t.getTexture().getPath()), t.getTexture().getImage().width, t.getTexture().getImage().height,
 			t.Position.x, t.Position.y, t.getLayer())));
+		lines = lines.Concat(MapMgr.instance.TileMgr.getTileSpriteInfo().Select(s => string.Format(CultureInfo.InvariantCulture, "sprite {0} {1} {2},{3}",
+			Path.GetFileName(s.getPath()), s.getNum(), s.getTexture().Center.x, s.getTexture().Center.y)));
 		return string.Join("\n", lines);
 	}
 
@@ -292,14 +295,19 @@ public class MapEditorTests : IDisposable
 		string path = Path.Combine(dir, "Saved.mapdata");
 		var oldLoad = RootSystem.OpenLoadFileDialog;
 		var oldSave = RootSystem.OpenSaveFileDialog;
+		var oldCulture = CultureInfo.CurrentCulture;
 		Directory.CreateDirectory(dir);
 		try
 		{
+			// Where the decimal mark is a comma, over an older, longer sprite list.
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			File.WriteAllText(Path.ChangeExtension(path, "sprlist"), string.Concat(Enumerable.Repeat("1,0,0,image/Old.spr\n", 9)));
 			// Insert adds an image from elsewhere to the sprite list and makes it current.
 			RootSystem.OpenLoadFileDialog = filter => new List<string> { "data/Doll/Nem/image/Head.spr" };
 			GameFixture.Press(KeyCode.Insert);
 			Click(new Vector2(100, 150), 1);
 			Assert.EndsWith("Head.spr", Tiles.Last().getTexture().getPath());
+			MapMgr.instance.TileMgr.getTileSpriteInfo().Last().getTexture().Center = new Vector2(12.5f, 3.25f);
 			GameFixture.Press(KeyCode.Tab);
 			Drag(new Vector2(100, 250), new Vector2(260, 300), 1);
 			string saved = MapState();
@@ -309,6 +317,7 @@ public class MapEditorTests : IDisposable
 			foreach (string ext in new[] { "floor", "tile", "sprlist" })
 				Assert.True(File.Exists(Path.ChangeExtension(path, ext)), ext);
 			Assert.Equal(File.ReadAllBytes(cMap), File.ReadAllBytes(path));
+			Assert.Equal(MapMgr.instance.TileMgr.getTileSpriteInfo().Count, File.ReadAllLines(Path.ChangeExtension(path, "sprlist")).Length);
 
 			MapMgr.instance.loadData(cMap);
 			GameFixture.Frames(1);
@@ -325,6 +334,7 @@ public class MapEditorTests : IDisposable
 		{
 			RootSystem.OpenLoadFileDialog = oldLoad;
 			RootSystem.OpenSaveFileDialog = oldSave;
+			CultureInfo.CurrentCulture = oldCulture;
 			Directory.Delete(dir, true);
 		}
 	}

@@ -165,6 +165,11 @@ public class NemBeam : PlayObject {
 		}
 	}
 
+	void OnDestroy() {
+		// The trail's material is this beam's own copy, made through the renderer in Awake.
+		Destroy(mTrailRenderer.material);
+	}
+
 	private void damageCollision_(Vector2 pos, float damage, float size, Vector2 dir) {
 		var collision = new AttackCollision(damage, pos, size);
 		DebugDraw.AddSphere(pos, size, new Color(0, 0, 1, 0.1f));

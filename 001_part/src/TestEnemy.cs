@@ -152,12 +152,12 @@ public class TestEnemy : EnemyBase {
 						var lKeyFrame = getKeyframe();
 						switch (lKeyFrame) {
 							// The headbutt lands on three keyframes, giving up to three hits per
-							// loop.
+							// loop; isKeyFrame limits each to the key's first frame.
 							case 4:
 							case 12:
 							case 21:
 								var lAtk = new AttackCollision(5f, getPartPos(2), 32f);
-								if (lPlayer.isHit(lAtk)) {
+								if (isKeyFrame() && lPlayer.isHit(lAtk)) {
 									EmitHitEffect(getPartPos(2) + new Vector2(0f, -48f));
 									CameraSetting.setQuake(10, 1f);
 									playSound("HeavyPunch" + Random.Range(0, 3).ToString("00"));

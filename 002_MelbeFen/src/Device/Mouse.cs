@@ -73,6 +73,7 @@ namespace MelbeFen.Device
 			{
 				if( false == isDrag() )
 				{
+					mIsDrag = false;
 					return;
 				}
 

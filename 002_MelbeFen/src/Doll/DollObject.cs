@@ -66,7 +66,7 @@ namespace MelbeFen.Doll
 		/// <summary>
 		/// Returns -1 when the name is unknown.
 		/// </summary>
-		public int getMotion( string mot_name )			{ int mot = -1; mMotionDictionary.TryGetValue( mot_name, out mot ); return mot; }
+		public int getMotion( string mot_name )			{ int mot = -1; return mMotionDictionary.TryGetValue( mot_name, out mot ) ? mot : -1; }
 		public string getMotionName()					{ return mMotionList[ mMotIdx ].getName();	}
 		public int getKeyframe()						{ return mKeyIdx;							}
 		public int getKeyLength()						{ return mMotionList[ mMotIdx ].getKeyLength();	}
@@ -113,7 +113,7 @@ namespace MelbeFen.Doll
 						// doll's folder; a malformed line throws and stops reading of the rest of
 						// the file.
 						int t = int.Parse(str[0].ToString());                   //! total
-						Vector2 div = new Vector2( float.Parse(str[1]), float.Parse(str[2]) );    //! div_x div_y
+						Vector2 div = new Vector2( float.Parse(str[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(str[2], System.Globalization.CultureInfo.InvariantCulture) );    //! div_x div_y
 						string file_path = "data/Doll/"+DollName+"/"+str[3];
 						AnimTexture texture = new AnimTexture( file_path, t, div );
 						mTextureList.Add(texture);
@@ -242,6 +242,7 @@ namespace MelbeFen.Doll
 				}
 			}
 			// テンプレート適用
+			if( template_list.Count == 0 )	return;
 			foreach( MotionData mot in mMotionList ){
 				for( int key=0; key<mot.getKeyLength(); ++key ){
 					for( int parts_idx=0; parts_idx<mPartsList.Count; ++parts_idx ){

@@ -125,6 +125,8 @@ namespace MelbeFen.Map
             if (adjustPoint(ref temp_pos)) {
                 LogWindow.AddLog("MapEditor", "点が近いので補正しました");
             }
+            // Both ends may snap onto the same point, which again leaves no direction.
+            if ((temp_pos - pos).sqrMagnitude == 0.0f) return;
             GameObject go = new GameObject("Floor");
             go.transform.position = pos;
             Floor floor = go.AddComponent<Floor>();

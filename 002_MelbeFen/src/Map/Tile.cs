@@ -168,11 +168,12 @@ namespace MelbeFen.Map
 
             // Setting a parent records the current distance, direction and angle difference
             // relative to it, so the tile keeps its present pose and then follows that parent from
-            // LateUpdate. Setting a tile as its own parent is ignored.
+            // LateUpdate. Setting a tile as its own parent, or as a parent of one of its own
+            // parents, is ignored.
             set
             {
                 // イレコチェック
-                if (this == value) return;
+                for (Tile t = value; t != null; t = t.mParent) if (this == t) return;
                 // Clearing the parent resets all relative values and the saved index.
                 if (value == null)
                 {
@@ -348,8 +349,9 @@ namespace MelbeFen.Map
                 Position.x = mParent.Position.x + Math.lengthdir_x(mParentDis, pangle + mParentDir);
                 Position.y = mParent.Position.y + Math.lengthdir_y(mParentDis, pangle + mParentDir);
 
-                // The tile's own wind rotation is added on top of the parent's.
-                DrawAngle = mParentAngle + pangle + mWindRotate;
+                // The tile's own wind rotation is added on top of the parent's when the rotation is
+                // applied below.
+                DrawAngle = mParentAngle + pangle;
             }
 
             if (mTexture != null)
@@ -643,10 +645,10 @@ namespace MelbeFen.Map
                     wp.OffsetAnimSpeed = data.readSigned2byte() / cLowPrecision;
                 }
                 wp.RotateRate = data.readSigned2byte() / cLowPrecision;
-                // The four rotate tuning values are read only when OffsetRate, not RotateRate, is
-                // above zero. saveData uses the same test, so both sides must change together or
-                // every later field shifts.
-                if (wp.OffsetRate > 0)
+                // The four rotate tuning values are read only when RotateRate is above zero.
+                // saveData uses the same test, so both sides must change together or every later
+                // field shifts.
+                if (wp.RotateRate > 0)
                 {
                     wp.RotateRestore = data.readSigned2byte() / cLowPrecision;
                     wp.RotateFriction = data.readSigned2byte() / cLowPrecision;
@@ -730,10 +732,8 @@ namespace MelbeFen.Map
                     data.writeSigned2byte((int)(wp.OffsetAnimSpeed * cLowPrecision));
                 }
                 data.writeSigned2byte((int)(wp.RotateRate * cLowPrecision));
-                // Rotate tuning is written only when OffsetRate is above zero, matching loadData.
-                // With OffsetRate 0 and RotateRate 0.5, only the rate is stored and the other
-                // rotate values keep their defaults on load.
-                if (wp.OffsetRate > 0)
+                // Rotate tuning is written only when RotateRate is above zero, matching loadData.
+                if (wp.RotateRate > 0)
                 {
                     data.writeSigned2byte((int)(wp.RotateRestore * cLowPrecision));
                     data.writeSigned2byte((int)(wp.RotateFriction * cLowPrecision));

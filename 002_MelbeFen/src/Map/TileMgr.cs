@@ -260,8 +260,8 @@ namespace MelbeFen.Map
 			}
 			foreach( Tile tile in delete_list){ deleteTile( tile);}
 			
-			// Removing an entry shifts later sprites down one index; tiles that refer to those
-			// keep their old numbers.
+			// Removing an entry shifts later sprites down one index; tiles find theirs by path
+			// hash (getIndex), so they follow the shift.
 			mTileSpriteInfo.Remove( info);
 		}
 	
@@ -273,18 +273,18 @@ namespace MelbeFen.Map
 			System.IO.FileInfo fi = new System.IO.FileInfo( path);
 			try
 			{
-				// Each line is "count,centreX,centreY,path". OpenWrite does not truncate, so a
-				// shorter list leaves stale lines at the end of the old file.
-				using( System.IO.StreamWriter sw = new System.IO.StreamWriter( fi.OpenWrite(), System.Text.Encoding.UTF8))
+				// Each line is "count,centreX,centreY,path". Create truncates an old file, so a
+				// shorter list leaves no stale lines behind.
+				using( System.IO.StreamWriter sw = new System.IO.StreamWriter( fi.Create(), System.Text.Encoding.UTF8))
 				{
 					foreach( TileSpriteInfo info in mTileSpriteInfo)
 					{
 						string str = "";
 						str += info.getNum().ToString() + ",";
-						// Floats go through the current culture; where the decimal mark is a
-						// comma, it splits into extra fields when read back.
-						str += info.getTexture().Center.x.ToString() + ",";
-						str += info.getTexture().Center.y.ToString() + ",";
+						// Floats are written with the invariant culture's decimal point, so a
+						// comma decimal mark never splits them into extra fields.
+						str += info.getTexture().Center.x.ToString( System.Globalization.CultureInfo.InvariantCulture) + ",";
+						str += info.getTexture().Center.y.ToString( System.Globalization.CultureInfo.InvariantCulture) + ",";
 						string img_path = info.getPath();
 						img_path = img_path.Replace( "\\", "/");
 						{	// 共通経路以下を相対経路にする
@@ -327,7 +327,7 @@ namespace MelbeFen.Map
 						string[] line_data = sr.ReadLine().Split(',');
 						
 						int num = int.Parse( line_data[0]);
-						Vector2 center = new Vector2( float.Parse( line_data[1]), float.Parse( line_data[2]));
+						Vector2 center = new Vector2( float.Parse( line_data[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse( line_data[2], System.Globalization.CultureInfo.InvariantCulture));
 						// The path is read back relative to the list file's folder, matching what
 						// saveSpriteList writes.
 						string img_path = System.IO.Path.GetDirectoryName( path).Replace( "\\", "/") + "/" + line_data[3];

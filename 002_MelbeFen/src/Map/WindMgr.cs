@@ -54,9 +54,9 @@ namespace MelbeFen.Map
                     // Alpha falls linearly from 1 at the centre to 0 at radius 16; (24,16) is at
                     // distance 8, so its alpha is 0.5.
                     float alpha = Mathf.Max(0.0f, 1.0f - magnitude / (32 / 2));
-                    // Normalising makes each texel point away from the centre. At the exact centre
-                    // the magnitude is zero, so this divides by zero.
-                    vector = vector / magnitude + new Vector2(0.5f, 0.5f);
+                    // Normalising makes each texel point away from the centre; halved and offset it
+                    // maps -1..1 to 0..1. The exact centre has no direction and stays at 0.5.
+                    vector = (magnitude > 0.0f ? vector / magnitude : Vector2.zero) * 0.5f + new Vector2(0.5f, 0.5f);
                     mEmissionCircleWind.SetPixel(x, y, new Color(vector.x, vector.y, 0.0f, alpha));
                 }
             }

@@ -70,7 +70,9 @@ namespace MelbeFen.Particle
 			if (mHitGround)
 			{
 				mPhysPoint.transform.position = posVec;
-				mPhysPoint.Gravity = args.Gravity.getValue();
+				// The point body's gravity is positive downward, the particle's negative.
+				mPhysPoint.Gravity = -args.Gravity.getValue();
+				mPhysPoint.Speed = mSpeed;
 				mPhysPoint.gameObject.SetActive(true);
 			}
 			else
@@ -126,7 +128,10 @@ namespace MelbeFen.Particle
 			{
 				if (!mHitGround) {
 					mSpeed.y += mGravity;
+					mSpeed *= mFriction;
 					Position += mSpeed;
+				} else {
+					Position = mPhysPoint.getPosition();
 				}
 				mMeshRenderer.enabled = true;
 			}

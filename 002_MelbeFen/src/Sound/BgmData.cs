@@ -28,6 +28,7 @@ namespace MelbeFen.Sound
 				{
 					mAudioClip = www.GetAudioClip(false, false);
 				}
+				www.Dispose();
 			}else{
 				ToolBase.LogWindow.AddLog("Bgm", "Load From Resources");
 				// Resources.Load takes a path without extension, so it is stripped here.

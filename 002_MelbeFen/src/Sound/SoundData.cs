@@ -27,6 +27,7 @@ namespace MelbeFen.Sound
 				{
 					mAudioClip = www.GetAudioClip(false, false);
 				}
+				www.Dispose();
 			}else{
 				ToolBase.LogWindow.AddLog("Sound", "Load From Resources");
 				// Resources paths take no extension.

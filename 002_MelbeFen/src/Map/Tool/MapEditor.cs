@@ -389,10 +389,8 @@ namespace MelbeFen.Map.Tool
 			MapMgr.instance.TileMgr.saveData( ref data);
 			data.save( Path.ChangeExtension( path, "tile"));
 
-			// スプライトリスト（OpenWriteは切り詰めないので先に消す）
-			string spr_path = Path.ChangeExtension( path, "sprlist");
-			if( File.Exists( spr_path)){ File.Delete( spr_path);}
-			MapMgr.instance.TileMgr.saveSpriteList( spr_path);
+			// スプライトリスト
+			MapMgr.instance.TileMgr.saveSpriteList( Path.ChangeExtension( path, "sprlist"));
 		}
 
 		/// <summary>

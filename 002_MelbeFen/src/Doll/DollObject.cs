@@ -66,7 +66,7 @@ namespace MelbeFen.Doll
 		/// <summary>
 		/// Returns -1 when the name is unknown.
 		/// </summary>
-		public int getMotion( string mot_name )			{ int mot = -1; return mMotionDictionary.TryGetValue( mot_name, out mot ) ? mot : -1; }
+		public int getMotion( string mot_name )			{ int mot; return mMotionDictionary.TryGetValue( mot_name, out mot ) ? mot : -1; }
 		public string getMotionName()					{ return mMotionList[ mMotIdx ].getName();	}
 		public int getKeyframe()						{ return mKeyIdx;							}
 		public int getKeyLength()						{ return mMotionList[ mMotIdx ].getKeyLength();	}

@@ -1,4 +1,4 @@
-// The game part (001_part) played through the running GameMain scene: keys held with the stand-in's
+// The game part (src/) played through the running GameMain scene: keys held with the stand-in's
 // Input, frames run, the characters read back.
 using System;
 using System.Collections.Generic;

@@ -19,7 +19,7 @@ public class Nem : PlayerBase {
     public override void Start() {
         base.Start();
 
-        using (var watch = new MelbeFen.Util.ScopedStopWatch("Nem")) {
+        using (new MelbeFen.Util.ScopedStopWatch("Nem")) {
             base.loadDoll("Nem");
         }
 

@@ -48,7 +48,7 @@ public class NemBeam : PlayObject {
 
 		{
 			CreateArgs args = new CreateArgs();
-			args.ImageIndex = 3;
+			args.ImageIndex = ParticleSystem.Type_Ring;
 			args.Position = new MinMaxVector3(pos1 - new Vector3(5, 5), pos1 + new Vector3(5, 5));
 			args.Speed = new MinMaxVector3(new Vector3(-1, -1), new Vector3(1, 1));
 			args.Life = new MinMaxFloat(5, 10);
@@ -60,7 +60,7 @@ public class NemBeam : PlayObject {
 			args.ShaderType = ShaderMgr.ShaderTypeId.Add;
 			ParticleMgr.Emit(args, 1);
 
-			args.ImageIndex = 4;
+			args.ImageIndex = ParticleSystem.Type_Light;
 			args.Position = new MinMaxVector3(pos1);
 			args.Speed = new MinMaxVector3(Vector3.zero);
 			args.Life = new MinMaxFloat(5, 10);
@@ -72,7 +72,7 @@ public class NemBeam : PlayObject {
 			args.ShaderType = ShaderMgr.ShaderTypeId.Add;
 			ParticleMgr.Emit(args, 2);
 
-			args.ImageIndex = 4;
+			args.ImageIndex = ParticleSystem.Type_Light;
 			args.Position = new MinMaxVector3(pos1);
 			args.Speed = new MinMaxVector3(Vector3.zero);
 			args.Life = new MinMaxFloat(5, 10);
@@ -116,7 +116,7 @@ public class NemBeam : PlayObject {
 		{
 			CreateArgs args = new CreateArgs();
 
-			args.ImageIndex = 0;
+			args.ImageIndex = ParticleSystem.Type_Circle;
 			args.Position = new MinMaxVector3(bulletPos - new Vector3(5, 5), bulletPos + new Vector3(5, 5));
 			args.Speed = new MinMaxVector3(new Vector3(-5, -5), new Vector3(5, 5));
 			args.Life = new MinMaxFloat(2, 20);
@@ -136,7 +136,7 @@ public class NemBeam : PlayObject {
 		{
 			CreateArgs args = new CreateArgs();
 
-			args.ImageIndex = 0;
+			args.ImageIndex = ParticleSystem.Type_Circle;
 			args.Position = new MinMaxVector3(bulletPos);
 			// Each particle gets a random velocity between rest and the beam's own, so the sparks
 			// lag behind it.
@@ -185,7 +185,7 @@ public class NemBeam : PlayObject {
 				//パーティクル
 				{
 					CreateArgs args = new CreateArgs();
-					args.ImageIndex = 0;
+					args.ImageIndex = ParticleSystem.Type_Circle;
 					args.Position = new MinMaxVector3(pos - new Vector2(5, 5), pos + new Vector2(5, 5));
 					args.Speed = new MinMaxVector3(new Vector3(-1, -1), new Vector3(1, 1));
 					args.Life = new MinMaxFloat(5, 10);
@@ -201,7 +201,7 @@ public class NemBeam : PlayObject {
 				//パーティクル
 				{
 					CreateArgs args = new CreateArgs();
-					args.ImageIndex = 0;
+					args.ImageIndex = ParticleSystem.Type_Circle;
 					args.Position = new MinMaxVector3(pos - new Vector2(5, 5), pos + new Vector2(5, 5));
 					args.Speed = new MinMaxVector3(new Vector3(-10, -10), new Vector3(10, 10));
 					args.Life = new MinMaxFloat(2, 20);
@@ -216,7 +216,7 @@ public class NemBeam : PlayObject {
 				}
 				{
 					CreateArgs args = new CreateArgs();
-					args.ImageIndex = 4;
+					args.ImageIndex = ParticleSystem.Type_Light;
 					args.Position = new MinMaxVector3(pos);
 					args.Speed = new MinMaxVector3(Vector3.zero);
 					args.Life = new MinMaxFloat(5, 10);

@@ -110,7 +110,7 @@ class NemMagicCircle : PlayObject {
     public void emit(int frip) {
         {
             CreateArgs args = new CreateArgs();
-            args.ImageIndex = 4;
+            args.ImageIndex = ParticleSystem.Type_Light;
             args.Position = new MinMaxVector3(this.transform.position);
             args.Speed = new MinMaxVector3(Vector3.zero);
             args.Life = new MinMaxFloat(15, 30);
@@ -179,16 +179,16 @@ class NemMagicCircle : PlayObject {
 
     public override void Update() {
         base.Update();
-        bool flag = false;
+        bool isAnyActive = false;
 
         foreach (var c in mCircles) {
             // Reads IsActive before update, so the object stays on for one frame after the last
             // circle turns off.
-            flag |= c.IsActive;
+            isAnyActive |= c.IsActive;
             c.update();
         }
 
-        if (!flag) {
+        if (!isAnyActive) {
             this.gameObject.SetActive(false);
         }
     }

@@ -34,8 +34,7 @@ public class TestEnemy : EnemyBase {
 		loadSound("HeavyPunch02", "Eodem/Sound/Damage/HeavyPunch02");
 
 		//自身のコリジョン作成.
-		var col = new CollisionBase(mCollisionPoint.getPosition(), 64f);
-		mCollision = col;
+		mCollision = new CollisionBase(mCollisionPoint.getPosition(), 64f);
 		mCollision.Parent = gameObject;
 		mCollision.ParentOffset = new Vector3(0f, 40f, 0f);
 
@@ -52,11 +51,11 @@ public class TestEnemy : EnemyBase {
 
 		//AIとかもろもろ入れる場所.
 		var lPlayer = RootSystem.getPlayerObject() as PlayerBase;
-		var lVeclToPlayer = getVectorToPlayer();
+		var lVecToPlayer = getVectorToPlayer();
 		// Frip is -1 or 1 and Frip 1 faces -x; the enemy needs to turn when it faces away from the
 		// player, e.g. player to the right (x > 0) while Frip is 1, facing -x.
-		var isTurnToPlayer = (Frip == ((lVeclToPlayer.x > 0f) ? 1 : -1));
-		var lDistance = Mathf.Abs(lVeclToPlayer.x);
+		var isTurnToPlayer = (Frip == ((lVecToPlayer.x > 0f) ? 1 : -1));
+		var lDistance = Mathf.Abs(lVecToPlayer.x);
 		//今のモーションごとの処理.
 		if (!isChangingMotion()) {
 			switch (getMotionName()) {
@@ -91,8 +90,7 @@ public class TestEnemy : EnemyBase {
 					if (isEndMotion()) {
 						changeMotion("Wait");
 					} else {
-						var lKeyFrame = getKeyframe();
-						switch (lKeyFrame) {
+						switch (getKeyframe()) {
 							case 5:
 								// Keyframe 5 can last several frames; isKeyFrame limits the hit
 								// check to its first frame so one swing hits at most once.
@@ -149,8 +147,7 @@ public class TestEnemy : EnemyBase {
 						changeMotion("Wait");
 						return;
 					} else {
-						var lKeyFrame = getKeyframe();
-						switch (lKeyFrame) {
+						switch (getKeyframe()) {
 							// The headbutt lands on three keyframes, giving up to three hits per
 							// loop; isKeyFrame limits each to the key's first frame.
 							case 4:
@@ -212,7 +209,7 @@ public class TestEnemy : EnemyBase {
 		playSound("FluidCrash");
 		//パーティクル
 		var lArgs = new CreateArgs();
-		lArgs.ImageIndex = 1;
+		lArgs.ImageIndex = ParticleSystem.Type_Fluid;
 		lArgs.Position = new MinMaxVector3(mCollisionPoint.getPosition(), mCollisionPoint.getPosition() + new Vector3(32f, 32f, 0f));
 		lArgs.Speed = new MinMaxVector3(new Vector3(6f, 10f), new Vector3(-6f, 20f));
 		lArgs.Scale = new MinMaxVector3(new Vector2(1f, 1f), new Vector2(0f, 0f));

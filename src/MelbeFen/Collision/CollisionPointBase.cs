@@ -108,7 +108,7 @@ namespace MelbeFen.Collision
 			Vector3 p = pos;
 			Floor prev_contact = null;
 
-			bool reslove = false;
+			bool resolved = false;
 
 			const int cResolveIterate = 10;
 			for(int i = 0; i < cResolveIterate; i++)
@@ -117,51 +117,51 @@ namespace MelbeFen.Collision
 				Vector3 max = Vector3.zero;
 				Vector3 min = Vector3.zero;
 
-				foreach(Floor F in MapMgr.instance.FloorMgr.getFloorList())
+				foreach(Floor floor in MapMgr.instance.FloorMgr.getFloorList())
 				{
-					float d1 = Math.dotProduct(p-F.getPosition(), F.getNormal());
+					float d1 = Math.dotProduct(p-floor.getPosition(), floor.getNormal());
 
 					// A floor is hit only when the point crossed its line since the last frame.
-					bool back = Math.dotProduct(pre_pos-F.getPosition(), F.getNormal())*d1 < 0;
+					bool back = Math.dotProduct(pre_pos-floor.getPosition(), floor.getNormal())*d1 < 0;
 
-					if(back && F.isThrough() )
+					if(back && floor.isThrough() )
 					{
 						// Through floors block only from the side their direction sign gives, and
 						// never while falling through.
-						back = Mathf.Sign(F.getVector().x) * d1 > 0 && !IsFall;
+						back = Mathf.Sign(floor.getVector().x) * d1 > 0 && !IsFall;
 					}
 					
 					if(back)
 					{
 						FloorMgr.HitInfo ret_hitinfo = new FloorMgr.HitInfo ();
 
-						if(MapMgr.instance.FloorMgr.collisionFloor(ref ret_hitinfo, F, pre_pos, p-pre_pos))
+						if(MapMgr.instance.FloorMgr.collisionFloor(ref ret_hitinfo, floor, pre_pos, p-pre_pos))
 						{
 							
-							Vector3 tmp;
+							Vector3 push_out;
 
 							float dist = ret_hitinfo.ContactAmount;
 							// Extra push of one hundredth of gravity keeps the point just past the
 							// surface.
-							float oFs = Mathf.Sign(dist) * 0.01f * Gravity;
+							float offset = Mathf.Sign(dist) * 0.01f * Gravity;
 
-							tmp = (dist+oFs) * -F.getNormal();
+							push_out = (dist+offset) * -floor.getNormal();
 
-							max.x = Mathf.Max(max.x, tmp.x);
-							min.x = Mathf.Min(min.x, tmp.x);
+							max.x = Mathf.Max(max.x, push_out.x);
+							min.x = Mathf.Min(min.x, push_out.x);
 
-							max.y = Mathf.Max(max.y, tmp.y);
-							min.y = Mathf.Min(min.y, tmp.y);
+							max.y = Mathf.Max(max.y, push_out.y);
+							min.y = Mathf.Min(min.y, push_out.y);
 							is_correct = true;
 
-							prev_contact = F;
+							prev_contact = floor;
 						}
 					}
 				}
 
 				if(!is_correct)
 				{
-					reslove = true;
+					resolved = true;
 					break;
 				}
 
@@ -173,7 +173,7 @@ namespace MelbeFen.Collision
 				result_push = result_push + v;
 			}
 
-			if(!reslove)
+			if(!resolved)
 			{
 				LogWindow.AddLog("CharaPosition", "解決失敗");
 			}

@@ -15,7 +15,7 @@ namespace MelbeFen.Map{
         /// </summary>
         const float cPrecision = 10000.0f;
 
-        Vector3 mFloor;
+        Vector3 mVector;
         Vector3 mNormal;
         float mSize;
         float mFriction;
@@ -43,10 +43,10 @@ namespace MelbeFen.Map{
                 float x = data.readSigned4byte() / cPrecision;
                 float y = data.readSigned4byte() / cPrecision;
                 float z = data.readSigned4byte() / cPrecision;
-                float max = data.readSigned4byte() / cPrecision;
+                float length = data.readSigned4byte() / cPrecision;
                 // The end point is rebuilt from the direction and length so it can be snapped on
                 // its own.
-                Vector3 end = pos + (new Vector3(x, y, z) * max);
+                Vector3 end = pos + (new Vector3(x, y, z) * length);
                 MapMgr.instance.FloorMgr.adjustPoint(ref end);
                 setVector(end-pos);
             }
@@ -82,12 +82,12 @@ namespace MelbeFen.Map{
         /// </summary>
         public void setVector(Vector3 vec)
         {
-            mFloor = vec;
-            mSize = mFloor.magnitude;
-            mFloor.Normalize();
+            mVector = vec;
+            mSize = mVector.magnitude;
+            mVector.Normalize();
             // Example: direction (1,0) gives normal (0,-1). mNormal.z is never written.
-            mNormal.x = mFloor.y;
-            mNormal.y = -mFloor.x;
+            mNormal.x = mVector.y;
+            mNormal.y = -mVector.x;
         }
         public void setThrough(bool is_through)
         {
@@ -96,7 +96,7 @@ namespace MelbeFen.Map{
 
         public Vector3 getVector()
         {
-            return mFloor;
+            return mVector;
         }
         public Vector3 getNormal()
         {

@@ -88,15 +88,15 @@ namespace MelbeFen.Map
         {
             // Returns on the first floor end within range, so the result depends on list order.
             foreach (Floor floor in mFloorList) {
-                Vector3 temp1 = floor.getPosition();
-                Vector3 temp2 = floor.getPosition() + floor.getScaledVector();
+                Vector3 root = floor.getPosition();
+                Vector3 tip = floor.getPosition() + floor.getScaledVector();
                 // Compared against the squared distance, so the real snap radius is 4 units.
                 const float cThreshold = 16.0f;
-                if ((pos - temp1).sqrMagnitude < cThreshold) {
-                    pos = temp1;
+                if ((pos - root).sqrMagnitude < cThreshold) {
+                    pos = root;
                     return true;
-                } else if ((pos - temp2).sqrMagnitude < cThreshold) {
-                    pos = temp2;
+                } else if ((pos - tip).sqrMagnitude < cThreshold) {
+                    pos = tip;
                     return true;
                 }
             }//foreach.e
@@ -108,7 +108,7 @@ namespace MelbeFen.Map
         /// </summary>
         public void entryFloor(Vector3 pos, Vector3 vec) 
         {
-            Vector3 temp_pos = pos + vec;
+            Vector3 tip_pos = pos + vec;
             // A zero-length vector would give a floor with no direction, so it is rejected
             // outright.
             if (vec.sqrMagnitude == 0.0f) {
@@ -122,17 +122,17 @@ namespace MelbeFen.Map
             if (adjustPoint(ref pos)) {
                 LogWindow.AddLog("MapEditor", "点が近いので補正しました");
             }
-            if (adjustPoint(ref temp_pos)) {
+            if (adjustPoint(ref tip_pos)) {
                 LogWindow.AddLog("MapEditor", "点が近いので補正しました");
             }
             // Both ends may snap onto the same point, which again leaves no direction.
-            if ((temp_pos - pos).sqrMagnitude == 0.0f) return;
+            if ((tip_pos - pos).sqrMagnitude == 0.0f) return;
             GameObject go = new GameObject("Floor");
             go.transform.position = pos;
             Floor floor = go.AddComponent<Floor>();
             // The snapped position must be set on the transform before the floor is added, since
             // adjustPoint reads getPosition.
-            floor.init(temp_pos - pos);
+            floor.init(tip_pos - pos);
             mFloorList.Add(floor);
         }
 
@@ -254,8 +254,8 @@ namespace MelbeFen.Map
             Vector3 d1 = pos - floor.getPosition();
             float n1 = Math.dotProduct(d1, floor.getNormal());
             if (margin > Mathf.Abs(n1)) {
-                float distanse = Math.dotProduct(d1, floor.getVector());
-                if (-margin <= distanse && distanse <= floor.getSize() + margin) {
+                float distance = Math.dotProduct(d1, floor.getVector());
+                if (-margin <= distance && distance <= floor.getSize() + margin) {
                     return true;
                 }
             }

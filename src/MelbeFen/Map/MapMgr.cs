@@ -73,9 +73,7 @@ namespace MelbeFen.Map
         /// に変更できるようになった。
         public void loadData(string file_path)
         {
-            const string key = "MapLoad";
-            
-            using(new Util.ScopedStopWatch(key)){
+            using(new Util.ScopedStopWatch("MapLoad")){
                 string mod_path = file_path.Replace("\\", "/");
                 //read data
                 {

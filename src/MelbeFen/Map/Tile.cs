@@ -359,8 +359,8 @@ namespace MelbeFen.Map
                 // Wind is scaled by 0.5 divided by the texture size. A 256-pixel-wide image takes
                 // 1/512 of the x wind, so large tiles move less for each unit of wind. Note that y
                 // is scaled by the height.
-                float ofs_pow = 0.5f / mTexture.getImage().width;
-                float rot_pow = 0.5f / mTexture.getImage().height;
+                float x_pow = 0.5f / mTexture.getImage().width;
+                float y_pow = 0.5f / mTexture.getImage().height;
                 if (IsApplyLocalWind)
                 {
                     Vector2 wind_vec = Vector2.zero;
@@ -370,24 +370,24 @@ namespace MelbeFen.Map
                     // 左上
                     tile_vec = getTL();
                     wind_vec = MapMgr.instance.WindMgr.getWindVector(tile_vec);
-                    WindInfo[(int)CornerId.cTL].add(new Vector2(wind_vec.x * ofs_pow, wind_vec.y * rot_pow), tile_vec - center);
+                    WindInfo[(int)CornerId.cTL].add(new Vector2(wind_vec.x * x_pow, wind_vec.y * y_pow), tile_vec - center);
                     // 右上
                     tile_vec = getTR();
                     wind_vec = MapMgr.instance.WindMgr.getWindVector(tile_vec);
-                    WindInfo[(int)CornerId.cTR].add(new Vector2(wind_vec.x * ofs_pow, wind_vec.y * rot_pow), tile_vec - center);
+                    WindInfo[(int)CornerId.cTR].add(new Vector2(wind_vec.x * x_pow, wind_vec.y * y_pow), tile_vec - center);
                     // 左下
                     tile_vec = getBL();
                     wind_vec = MapMgr.instance.WindMgr.getWindVector(tile_vec);
-                    WindInfo[(int)CornerId.cBL].add(new Vector2(wind_vec.x * ofs_pow, wind_vec.y * rot_pow), tile_vec - center);
+                    WindInfo[(int)CornerId.cBL].add(new Vector2(wind_vec.x * x_pow, wind_vec.y * y_pow), tile_vec - center);
                     // 右下
                     tile_vec = getBR();
                     wind_vec = MapMgr.instance.WindMgr.getWindVector(tile_vec);
-                    WindInfo[(int)CornerId.cBR].add(new Vector2(wind_vec.x * ofs_pow, wind_vec.y * rot_pow), tile_vec - center);
+                    WindInfo[(int)CornerId.cBR].add(new Vector2(wind_vec.x * x_pow, wind_vec.y * y_pow), tile_vec - center);
                 }
 
                 // The springs keep settling even when local wind is off. They simply stop getting
                 // new pushes.
-                for (int index = 0; index < 4; index++)
+                for (int index = 0; index < (int)CornerId.cNum; index++)
                 {
                     WindInfo[index].updateOffset();
                     WindInfo[index].updateRotate();

@@ -76,13 +76,13 @@ namespace MelbeFen.Map
 		/// <summary>
 		/// タイルのリスト番号を取得
 		/// </summary>
-		public int getTileIndex( Tile taregt_tile)
+		public int getTileIndex( Tile target_tile)
 		{
 			// Matches by reference; returns -1 when the tile is not in the list.
 			int idx = 0;
 			foreach( Tile tile in getTileList())
 			{
-				if( taregt_tile == tile){ return idx;}
+				if( target_tile == tile){ return idx;}
 				idx ++;
 			}
 
@@ -125,7 +125,7 @@ namespace MelbeFen.Map
 			// count or header.
 			while( data.isEOF() == false)
 			{
-				Tile tile = Tile.Create().AddComponent<Tile>() as Tile;
+				Tile tile = Tile.Create().AddComponent<Tile>();
 				tile.loadData( data);
 				mTileList.Add( tile);
 			}

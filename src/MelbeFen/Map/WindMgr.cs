@@ -151,8 +151,8 @@ namespace MelbeFen.Map
 
         public Vector2 getWindVector(Vector3 pos)
         {
-            Vector2 draw_pos = getTexcoord_(pos);
-            Vector2 renderPos = new Vector2(draw_pos.x * mRenderTexture.width, draw_pos.y * mRenderTexture.height);
+            Vector2 texcoord = getTexcoord_(pos);
+            Vector2 renderPos = new Vector2(texcoord.x * mRenderTexture.width, texcoord.y * mRenderTexture.height);
             // Positions off screen give texel indices outside 0..255, and GetPixel then uses the
             // texture's wrap mode.
             Color value = mWindValue.GetPixel((int)renderPos.x, (int)renderPos.y);

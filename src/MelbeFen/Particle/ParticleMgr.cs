@@ -34,13 +34,13 @@ namespace MelbeFen.Particle
 		}
 
 		//--
-		static List<ParticleElement> mParticle = new List<ParticleElement>(1000);
+		static List<ParticleElement> sParticleList = new List<ParticleElement>(1000);
 
 		//------------------
 		public static void Initialize()
 		{
 			// Uses capacity, so the pool is always 1000 elements; calling twice adds another 1000.
-			for (int i = 0; i < mParticle.Capacity; i++)
+			for (int i = 0; i < sParticleList.Capacity; i++)
 			{
 				GameObject obj = ParticleElement.Create();
 				obj.hideFlags = HideFlags.HideInHierarchy;
@@ -48,7 +48,7 @@ namespace MelbeFen.Particle
 				ParticleElement element = obj.AddComponent<ParticleElement>();
 				element.init();
 
-				mParticle.Add(element);
+				sParticleList.Add(element);
 				obj.SetActive(false);
 			}
 		}
@@ -57,7 +57,7 @@ namespace MelbeFen.Particle
 		public static void Emit(CreateArgs args, int emit_num = 1)
 		{
 			int count = 0;
-			foreach (ParticleElement element in mParticle)
+			foreach (ParticleElement element in sParticleList)
 			{
 				GameObject obj = element.gameObject;
 

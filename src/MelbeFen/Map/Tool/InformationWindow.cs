@@ -112,8 +112,7 @@ namespace MelbeFen.Map.Tool
 				{	// 入力された場合
 					foreach( Floor floor in floor_list)
 					{
-						Vector2 pos2 = mFloorRootPosition.getValue();
-						floor.transform.position = pos2;
+						floor.transform.position = mFloorRootPosition.getValue();
 					}
 				}
 				else if( floor_list.Count > 0 && floor_list.Count == 1)
@@ -468,17 +467,17 @@ namespace MelbeFen.Map.Tool
 					{
 						// The four channels form a 2x2 grid: 0 and 1 on the top row, 2 and 3
 						// below, at 180 px apart.
-						float margin1 = pos.y;
-						float margin2 = pos.y;
+						float row1_y = pos.y;
+						float row2_y = pos.y;
 						for( int i=0; i<4; i++)
 						{
 							float pos_x2 = edit_pos.x;
-							float pos_y2 = margin1;
+							float pos_y2 = row1_y;
 							switch( i)
 							{
 							case 1:	pos_x2 += 180; break;
-							case 2:	pos_y2 = margin2; break;
-							case 3:	pos_y2 = margin2; pos_x2 += 180; break;
+							case 2:	pos_y2 = row2_y; break;
+							case 3:	pos_y2 = row2_y; pos_x2 += 180; break;
 						}
 						
 						pos.x = pos_x2;
@@ -531,7 +530,7 @@ namespace MelbeFen.Map.Tool
 						if( i == 0 || i == 1)
 						{
 							// The bottom row starts below the taller of the top-row columns.
-							margin2 = Mathf.Max( margin2, pos.y);
+							row2_y = Mathf.Max( row2_y, pos.y);
 						}
 						
 						// Rotation column sits 85 px to the right of the offset column.
@@ -575,7 +574,7 @@ namespace MelbeFen.Map.Tool
 						
 						if( i == 0 || i == 1)
 						{
-							margin2 = Mathf.Max( margin2, pos.y);
+							row2_y = Mathf.Max( row2_y, pos.y);
 						}
 						}
 					}

@@ -112,7 +112,7 @@ namespace MelbeFen.Doll
 						// Each line is "total,div_x,div_y,file" and the file is relative to this
 						// doll's folder; a malformed line throws and stops reading of the rest of
 						// the file.
-						int t = int.Parse(str[0].ToString());                   //! total
+						int t = int.Parse(str[0]);                   //! total
 						Vector2 div = new Vector2( float.Parse(str[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(str[2], System.Globalization.CultureInfo.InvariantCulture) );    //! div_x div_y
 						string file_path = "data/Doll/"+DollName+"/"+str[3];
 						AnimTexture texture = new AnimTexture( file_path, t, div );

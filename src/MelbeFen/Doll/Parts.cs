@@ -55,7 +55,7 @@ namespace MelbeFen.Doll
 			};
 			public PhysPoint Root = new PhysPoint();    // 根本端
 			public PhysPoint Tip = new PhysPoint();     // 先端
-			public Parts Orner;     // 所属先へのリンク
+			public Parts Owner;     // 所属先へのリンク
 			public Parts Parent;    // 親へのリンク
 			public float SpringRate = 0.1f;     // ばね定数
 			public float DumperRate = 0.02f;    // 減衰値
@@ -66,7 +66,7 @@ namespace MelbeFen.Doll
 				// Attaches to the parent's tip when the parent is also simulated, so chains of
 				// loose parts hang from each other.
 				if( Parent )	return Parent.IsRagDoll ? ( Parent.getPhysInfo().Tip.Position ) : ( Parent.Position );
-				else			return (Orner.Position);
+				else			return (Owner.Position);
 			}
 			//! 絶対角度取得
 			public float getAbsAngle() {
@@ -125,7 +125,7 @@ namespace MelbeFen.Doll
 			ScaleRB.ValueInner += ScaleRB.ValueDiff;
 			
 			mPhysInfo.IsSleep = !IsRagDoll;
-			mPhysInfo.Orner = this;
+			mPhysInfo.Owner = this;
 			mPhysInfo.Parent = Parent;
 			mPhysInfo.update();
 

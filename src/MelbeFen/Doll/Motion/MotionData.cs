@@ -53,12 +53,12 @@ namespace MelbeFen.Doll.Motion
 		#endregion
 
 		//--------------------------------
-		public void load(string name)
+		public void load(string path)
 		{
-			mPath = name;
-			mName = System.IO.Path.GetFileNameWithoutExtension(name);
+			mPath = path;
+			mName = System.IO.Path.GetFileNameWithoutExtension(path);
 
-            MelbeFen.Basis.BinaryData dat = new MelbeFen.Basis.BinaryData(name + ".motbase");
+            MelbeFen.Basis.BinaryData dat = new MelbeFen.Basis.BinaryData(path + ".motbase");
 
 			// 容量を把握
 			dat.readUnSigned2byte();// capacity
@@ -86,36 +86,36 @@ namespace MelbeFen.Doll.Motion
 					mBaseData.Add(new BaseData());
 				}
 
-				BaseData target = mBaseData[(int)(arrayIndex)];
+				BaseData target = mBaseData[arrayIndex];
 
 				switch (kind)
                 {
 					case BaseKind.cStep:
-						target.Step = (int)dat.readUnSigned2byte();
+						target.Step = dat.readUnSigned2byte();
 					break;
 
 					case BaseKind.cSkip:
-						target.Skip = (int)dat.readUnSigned1byte();
+						target.Skip = dat.readUnSigned1byte();
 					break;
 				}
 			}
             // Part records carry a part index and a key index after the kind byte, filling a
             // part-by-key grid.
-            MelbeFen.Basis.BinaryData birdData = new MelbeFen.Basis.BinaryData(name + ".motpart");
+            MelbeFen.Basis.BinaryData partData = new MelbeFen.Basis.BinaryData(path + ".motpart");
 
 			// 容量を把握
-			birdData.readUnSigned2byte();// capacity
+			partData.readUnSigned2byte();// capacity
 			
-			int count = birdData.getSize();
+			int count = partData.getSize();
             for (int i = 0; i < count; i++)
 			{
-				PartKind kind = (PartKind)birdData.readUnSigned1byte();
+				PartKind kind = (PartKind)partData.readUnSigned1byte();
 
 				if(kind == PartKind.cEnd){
 					break;
 				}
 
-				int partsIndex = birdData.readUnSigned1byte();
+				int partsIndex = partData.readUnSigned1byte();
 
 				// Parts and keys are grown on demand, so rows can differ in length when a part
 				// lists fewer keys.
@@ -124,7 +124,7 @@ namespace MelbeFen.Doll.Motion
 					mPartsData.Add(new List<PartData>());
 				}
 
-				int arrayIndex = birdData.readUnSigned1byte();
+				int arrayIndex = partData.readUnSigned1byte();
 
 				while (arrayIndex + 1 > mPartsData[partsIndex].Count)
 				{
@@ -136,121 +136,121 @@ namespace MelbeFen.Doll.Motion
 				switch (kind)
 				{
 					case PartKind.cPosx:
-						target.Offset.x = (float)birdData.readSigned2byte();
+						target.Offset.x = (float)partData.readSigned2byte();
 					break;
 
 					case PartKind.cPosy:
-						target.Offset.y = (float)birdData.readSigned2byte();
+						target.Offset.y = (float)partData.readSigned2byte();
 					break;
 
 					case PartKind.cAngle:
-						target.Angle = (float)birdData.readSigned2byte();
+						target.Angle = (float)partData.readSigned2byte();
 					break;
 
 					case PartKind.cOrder:
-						target.Order = (int)birdData.readSigned2byte();
+						target.Order = partData.readSigned2byte();
 					break;
 
 					case PartKind.cScaleX1:
 						// Scales are stored as percent, e.g. 150 reads as 1.5.
-						target.ScaleLT.x = birdData.readSigned2byte() / 100.0f;
+						target.ScaleLT.x = partData.readSigned2byte() / 100.0f;
 					break;
 
 					case PartKind.cScaleY1:
-						target.ScaleLT.y = birdData.readSigned2byte() / 100.0f;
+						target.ScaleLT.y = partData.readSigned2byte() / 100.0f;
 					break;
 
 					case PartKind.cScaleX2:
-						target.ScaleRT.x = birdData.readSigned2byte() / 100.0f;
+						target.ScaleRT.x = partData.readSigned2byte() / 100.0f;
 					break;
 
 					case PartKind.cScaleY2:
-						target.ScaleRT.y = birdData.readSigned2byte() / 100.0f;
+						target.ScaleRT.y = partData.readSigned2byte() / 100.0f;
 					break;
 
 					case PartKind.cScaleX3:
-						target.ScaleLB.x = birdData.readSigned2byte() / 100.0f;
+						target.ScaleLB.x = partData.readSigned2byte() / 100.0f;
 					break;
 
 					case PartKind.cScaleY3:
-						target.ScaleLB.y = birdData.readSigned2byte() / 100.0f;
+						target.ScaleLB.y = partData.readSigned2byte() / 100.0f;
 					break;
 
 					case PartKind.cScaleX4:
-						target.ScaleRB.x = birdData.readSigned2byte() / 100.0f;
+						target.ScaleRB.x = partData.readSigned2byte() / 100.0f;
 					break;
 
 					case PartKind.cScaleY4:
-						target.ScaleRB.y = birdData.readSigned2byte() / 100.0f;
+						target.ScaleRB.y = partData.readSigned2byte() / 100.0f;
 					break;
 
 					// Kinds without a field here must still consume their value bytes, or every
 					// later record is read out of step.
 					case PartKind.cScaleAccuracy:
-						/*bool*/birdData.readSigned1byte();
+						/*bool*/partData.readSigned1byte();
 					break;
 
 					case PartKind.cAnimInd:
-						target.Index = birdData.readSigned1byte();
+						target.Index = partData.readSigned1byte();
 					break;
 
 					case PartKind.cAnimSpd:
-						/*int*/birdData.readSigned1byte();
+						/*int*/partData.readSigned1byte();
 					break;
 
 					case PartKind.cBlur:
-						/*int*/birdData.readUnSigned1byte();
+						/*int*/partData.readUnSigned1byte();
 					break;
 
 					case PartKind.cIsRagDoll:
-						target.IsRagDoll = (birdData.readUnSigned1byte() != 0) ? true : false;
+						target.IsRagDoll = (partData.readUnSigned1byte() != 0) ? true : false;
 					break;
 
 					case PartKind.cRagDollAngMin:
-						/*float*/birdData.readSigned2byte();
+						/*float*/partData.readSigned2byte();
 					break;
 
 					case PartKind.cRagDollAngMax:
-						/*float*/birdData.readSigned2byte();
+						/*float*/partData.readSigned2byte();
 					break;
 
 					case PartKind.cRagDollAngMinHard:
-						/*float*/birdData.readSigned2byte();
+						/*float*/partData.readSigned2byte();
 					break;
 
 					case PartKind.cRagDollAngMaxHard:
-						/*float*/birdData.readSigned2byte();
+						/*float*/partData.readSigned2byte();
 					break;
 
 					case PartKind.cRagDollDump:
 					{
 						// Percent-encoded as well, e.g. 25 reads as 0.25.
-						float dumping = birdData.readUnSigned1byte() / 100.0f;
+						float dumping = partData.readUnSigned1byte() / 100.0f;
 					}
 					break;
 
 					case PartKind.cRagDollFric:
 					{
-						float friction = birdData.readUnSigned1byte() / 100.0f;
+						float friction = partData.readUnSigned1byte() / 100.0f;
 					}
 					break;
 
 					case PartKind.cRagDollNormal:
-						/*float*/birdData.readSigned2byte();
+						/*float*/partData.readSigned2byte();
 					break;
 
 					case PartKind.cRagDollGrav:
 					{
-						float gravity = birdData.readUnSigned2byte() / 100.0f;
+						float gravity = partData.readUnSigned2byte() / 100.0f;
 					}
 					break;
 
 					case PartKind.cRagDollLen:
-						/*float*/birdData.readUnSigned2byte();
+						/*float*/partData.readUnSigned2byte();
 					break;
 
 					case PartKind.cIsApplyTemplate:
-						target.IsApplyTemplate = (birdData.readUnSigned1byte() != 0) ? true : false;
+						target.IsApplyTemplate = (partData.readUnSigned1byte() != 0) ? true : false;
 					break;
 				}
 			}
@@ -259,7 +259,7 @@ namespace MelbeFen.Doll.Motion
 		//--------------------------------
 		// キーへのデータの転送
 		//data:転送元データ
-		public void applyTemplate(int/*size_t*/ part, int/*size_t*/ key, MotionData data)
+		public void applyTemplate(int part, int key, MotionData data)
 		{
 			// Grows the grid so part and key are valid before copying, the same way load does.
 			while (part + 1 > mPartsData.Count)
@@ -275,16 +275,16 @@ namespace MelbeFen.Doll.Motion
 			PartData target = mPartsData[part][key];
 
 			// Values always come from key 0 of the source part; the angle is not copied.
-			target.Offset = data.getOffset((int)(part), 0);
-			target.Order = data.getOrder((int)(part), 0);
-			target.Index = data.getIndex((int)(part), 0);
-			target.ScaleLT = data.getScaleLT((int)(part), 0);
-			target.ScaleRT = data.getScaleRT((int)(part), 0);
-			target.ScaleLB = data.getScaleLB((int)(part), 0);
-			target.ScaleRB = data.getScaleRB((int)(part), 0);
+			target.Offset = data.getOffset(part, 0);
+			target.Order = data.getOrder(part, 0);
+			target.Index = data.getIndex(part, 0);
+			target.ScaleLT = data.getScaleLT(part, 0);
+			target.ScaleRT = data.getScaleRT(part, 0);
+			target.ScaleLB = data.getScaleLB(part, 0);
+			target.ScaleRB = data.getScaleRB(part, 0);
 
-			target.IsRagDoll = data.IsRagDoll((int)(part), 0);
-			target.IsApplyTemplate = data.IsApplyTemplate((int)(part), 0);
+			target.IsRagDoll = data.IsRagDoll(part, 0);
+			target.IsApplyTemplate = data.IsApplyTemplate(part, 0);
 		}
 
         public string getPath() { return mPath; }

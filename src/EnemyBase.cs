@@ -111,10 +111,10 @@ public abstract class EnemyBase : CharaBase {
 	private void holdPlayer_(PlayerBase player) {
 		player.Frip = Frip * mBindArgs.BindedFrip;
 		Vector3 lPos = transform.position + new Vector3(mBindArgs.BindOffset.x * Frip, mBindArgs.BindOffset.y, 0f);
-		// The player's transform is its collision point plus its offset (DollObject.Update), so
-		// the point is moved by the same amount.
+		// The collision point follows sideways only and stays on the floor it stands on; the
+		// transform, set last, is where the player is drawn during the pin.
 		var lPoint = player.getCharaPoint();
-		lPoint.transform.position += lPos - player.transform.position;
+		lPoint.transform.position += new Vector3(lPos.x - player.transform.position.x, 0f, 0f);
 		lPoint.Speed = Vector3.zero;
 		lPoint.MoveHorizon = 0f;
 		player.transform.position = lPos;

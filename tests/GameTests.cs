@@ -368,6 +368,10 @@ public class GameTests : IDisposable
 		Assert.False(binder.IsBind);
 		Assert.Equal("Stand0", nem.getMotionName());
 		Assert.False(nem.IsDead);
+		// Freed, he stands on the ground floor where he was held.
+		Frames(5);
+		Assert.False(nem.isAir());
+		Assert.Equal(-20f, Feet(nem).y, 0);
 	}
 
 	[Fact]
